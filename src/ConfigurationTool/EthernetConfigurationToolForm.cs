@@ -47,6 +47,7 @@ namespace ConfigurationTool
         private System.Windows.Forms.Label _labelSelectedDevice;
         private System.Windows.Forms.Label _labelSeparator;
         private System.Windows.Forms.Button _buttonDisconnectComPort;
+        private System.Windows.Forms.Button _buttonReconnect;
         private System.Windows.Forms.GroupBox _groupBoxNetworkSettings;
         private System.Windows.Forms.Label _labelDefaultGateway;
         private System.Windows.Forms.Label _labelSubnetMask;
@@ -1327,6 +1328,7 @@ namespace ConfigurationTool
             this.ColDevice = new System.Windows.Forms.DataGridViewTextBoxColumn();
             this.ColPort = new System.Windows.Forms.DataGridViewTextBoxColumn();
             this._buttonDisconnectComPort = new System.Windows.Forms.Button();
+            this._buttonReconnect = new System.Windows.Forms.Button();
             this._labelSeparator = new System.Windows.Forms.Label();
             this._labelSelectedDevice = new System.Windows.Forms.Label();
             this._buttonMapPort = new System.Windows.Forms.Button();
@@ -1574,6 +1576,7 @@ namespace ConfigurationTool
             this._tabPageVirtualSerialPort.BackColor = System.Drawing.SystemColors.Control;
             this._tabPageVirtualSerialPort.Controls.Add(this._dataGridViewMappedDevices);
             this._tabPageVirtualSerialPort.Controls.Add(this._buttonDisconnectComPort);
+            this._tabPageVirtualSerialPort.Controls.Add(this._buttonReconnect);
             this._tabPageVirtualSerialPort.Controls.Add(this._labelSeparator);
             this._tabPageVirtualSerialPort.Controls.Add(this._labelSelectedDevice);
             this._tabPageVirtualSerialPort.Controls.Add(this._buttonMapPort);
@@ -1652,6 +1655,17 @@ namespace ConfigurationTool
             this._buttonDisconnectComPort.Text = "Disconnect";
             this._buttonDisconnectComPort.UseVisualStyleBackColor = true;
             this._buttonDisconnectComPort.Click += new System.EventHandler(this._buttonDisconnectComPort_Click);
+            // 
+            // _buttonReconnect
+            // 
+            this._buttonReconnect.Font = new System.Drawing.Font("Arial", 8.25F);
+            this._buttonReconnect.Location = new System.Drawing.Point(162, 70);
+            this._buttonReconnect.Name = "_buttonReconnect";
+            this._buttonReconnect.Size = new System.Drawing.Size(85, 23);
+            this._buttonReconnect.TabIndex = 12;
+            this._buttonReconnect.Text = "Reconnect";
+            this._buttonReconnect.UseVisualStyleBackColor = true;
+            this._buttonReconnect.Click += new System.EventHandler(this._buttonReconnect_Click);
             // 
             // _labelSeparator
             // 
