@@ -51,6 +51,7 @@ stop_stand_ins() {
 start_stand_ins() {
     bash "$REPO/stubs/netns.sh"
     if ! running devices; then
+        rm -f "$RUN_DIR/devices.log"
         ip netns exec $DEV_NS python3 "$REPO/stubs/devices.py" > "$RUN_DIR/devices.log" 2>&1 &
         echo $! > "$RUN_DIR/devices.pid"
     fi
