@@ -8,9 +8,11 @@ set -eu
 
 ip netns list | grep -qw ecfg-pc || ip netns add ecfg-pc
 ip netns list | grep -qw ecfg-dev || ip netns add ecfg-dev
-if ! ip -n ecfg-pc link show veth-pc >/dev/null 2>&1; then
+# veth-pc has index 100, so that an interface a test adds with a lower index is listed before it.
+if ! ip -n ecfg-pc -o link show veth-pc 2>/dev/null | grep -q '^100:'; then
+    ip -n ecfg-pc link delete veth-pc 2>/dev/null || true
     ip -n ecfg-dev link delete veth-dev 2>/dev/null || true
-    ip link add veth-pc netns ecfg-pc type veth peer name veth-dev netns ecfg-dev
+    ip link add veth-pc netns ecfg-pc index 100 type veth peer name veth-dev netns ecfg-dev
 fi
 ip -n ecfg-pc addr replace 198.51.100.1/24 dev veth-pc
 for ns in ecfg-pc ecfg-dev; do

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Linq;
 using System.Windows.Forms;
 using ElnoVio.Controls;
 using ConfigurationTool.ComCommunication;
@@ -79,7 +80,7 @@ namespace ConfigurationTool
 
         private bool verboseMode;
 
-        private System.Threading.Timer startupConn_timer;
+        private System.Windows.Forms.Timer startupConn_timer;
         /// <summary>
         /// Counts down from startupConn_attempts once per tick. The attempt limit is reached when
         /// it drops below 0.
@@ -514,8 +515,8 @@ namespace ConfigurationTool
         }
 
         /// <summary>
-        /// Called from the startup timer thread as well as the UI thread. Invoke blocks the caller
-        /// until the UI thread has run the update.
+        /// Called from the UI thread. Invoke would block a caller on another thread until the UI
+        /// thread has run the update.
         /// </summary>
         private void SetErrorMessage(string msg)
         {
@@ -744,6 +745,8 @@ namespace ConfigurationTool
 					 // The stream is kept in a field because Image.FromStream needs its stream to
 					 // stay open for as long as the image is used. A null stream clears the
 					 // picture instead of leaving the previous device's image.
+					 Image previousPicture = this._panelDeviceTypeImg.BackgroundImage;
+					 System.IO.Stream previousStream = this._streamPicDevice;
 					 this._streamPicDevice = DeviceInfoResource.GetBrandDependentResourceStream(dev.Brand, dev.DeviceId);                    
 						if (this._streamPicDevice != null)
 						{
@@ -754,6 +757,10 @@ namespace ConfigurationTool
 						{
 							this._panelDeviceTypeImg.BackgroundImage = (Image)null;
 						}
+					 // The panel no longer shows the previous picture, so it and its stream are
+					 // released.
+					 if (previousPicture != null) previousPicture.Dispose();
+					 if (previousStream != null) previousStream.Dispose();
                 }
             }
         }
@@ -883,6 +890,8 @@ namespace ConfigurationTool
                     {
                         this._listBoxDevices.Items.Add(newDev.GetListBoxString());
                     }
+                    // Clearing the list lost the selection; the saved device is selected again.
+                    this._listBoxDevices.SelectedItem = device.GetListBoxString();
                     return;
                 }
             }
@@ -913,24 +922,26 @@ namespace ConfigurationTool
             startupConn_counter = startupConn_attempts;
             startupConn_timer = null;
             // First tick after 1000 ms, then every startupConn_intervalSecs × 1000 = 3000 ms.
-            // System.Threading.Timer does not wait for a callback to finish. A tick spends about
-            // 0.9 s per entry in pauses alone, and it blocks while a dialog is shown. So a slow
-            // tick can run at the same time as the next one.
-            startupConn_timer = new System.Threading.Timer(
-                obj =>
+            // A Windows Forms timer ticks on the UI thread, so a tick never runs at the same time
+            // as the next one or as a button handler that uses the serial manager. A tick spends
+            // about 0.9 s per entry in pauses alone, and a slow tick delays the next.
+            startupConn_timer = new System.Windows.Forms.Timer();
+            startupConn_timer.Interval = 1000;
+            startupConn_timer.Tick += (sender, e) =>
                 {
+                    startupConn_timer.Interval = startupConn_intervalSecs * 1000;
                     startupConnEstablish();
 
-                },
-                null, 1000, startupConn_intervalSecs * 1000);
+                };
+            startupConn_timer.Start();
         }
 
         /// <summary>
-        /// Runs on a thread-pool thread once per timer tick, so every UI change goes through the
-        /// Invoke-based helpers. The counter is decremented first, so the verbose status shows "#1"
-        /// on the first tick. With the default 20 attempts, ticks fall at 1 s, 4 s, 7 s and so on.
-        /// The counter reaches 0 on tick 20 and -1 on tick 21 (about 61 s), where the timer is
-        /// stopped. With retries 0 there is exactly one try and no summary.
+        /// Runs on the UI thread once per timer tick. The counter is decremented first, so the
+        /// verbose status shows "#1" on the first tick. With the default 20 attempts, ticks fall
+        /// at 1 s, 4 s, 7 s and so on, or later after slow ticks. The counter reaches 0 on tick 20
+        /// and -1 on tick 21 (about 61 s at the earliest), where the timer is stopped. With
+        /// retries 0 there is exactly one try and no summary.
         /// </summary>
         private void startupConnEstablish()
         {
@@ -1051,6 +1062,10 @@ namespace ConfigurationTool
                     MapPortGuiRefresh(false);
                 }
             }
+            catch (CommunicationException exception)
+            {
+                SetErrorMessage(exception.Message);
+            }
             finally
             {
                 CommunicationManager.ClosePort();
@@ -1083,9 +1098,9 @@ namespace ConfigurationTool
                     CommunicationManager.Initialize("9600", "None", "1", "8", this._comboBoxVirtualSerialPort.SelectedItem.ToString());
                     CommunicationManager.OpenPort();
                     CommunicationManager.SendConfigDisconnectCommand();
-                    // The key comes from the selected-device label, which UpdateSelectedDevice
-                    // fills with the selected list entry text.
-                    _mappedDevices.Remove(IPAddress.Parse((this._labelSelectedDevice.Text.Trim().Split('-')[0]).Trim()));
+                    // The key is the device the port is mapped to, which need not be the
+                    // selected device while the combobox is unlocked.
+                    _mappedDevices.Remove(_mappedDevices.First(entry => entry.Value.Equals(this._comboBoxVirtualSerialPort.SelectedItem.ToString())).Key);
                     UpdateComPortCombobox();
                     SetMappingData(false);
                 }
@@ -1192,8 +1207,9 @@ namespace ConfigurationTool
         private void _comboBoxVirtualSerialPort_SelectedIndexChanged(object sender, EventArgs e)
         {
             // Return code 0 reloads the port list so the new port appears. Code 1 asks for a
-            // reboot, and any other value is reported as a failure.
-            if (this._comboBoxVirtualSerialPort.SelectedItem.Equals("Create COM..."))
+            // reboot, and any other value is reported as a failure. The list reload and a locked
+            // port that is no longer listed leave no item selected.
+            if ("Create COM...".Equals(this._comboBoxVirtualSerialPort.SelectedItem))
             {              
                 int ret = DriverInstallation.InstallVirtualSerialDriver();
              
@@ -1292,6 +1308,10 @@ namespace ConfigurationTool
             if (disposing && (components != null))
             {
                 components.Dispose();
+            }
+            if (disposing && (_streamPicDevice != null))
+            {
+                _streamPicDevice.Dispose();
             }
             base.Dispose(disposing);
         }

@@ -1,6 +1,8 @@
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Linq;
 using System.Net;
+using System.Net.Sockets;
 using ConfigurationTool;
 using ConfigurationTool.SocketCommunication;
 using Xunit;
@@ -52,12 +54,41 @@ namespace ConfigurationTool.Tests
             return on;
         }
 
+        private static void Ip(string arguments)
+        {
+            using (Process ip = Process.Start(new ProcessStartInfo("ip", arguments) { UseShellExecute = false }))
+            {
+                ip.WaitForExit();
+                Assert.Equal(0, ip.ExitCode);
+            }
+        }
+
         [Fact]
         public void SearchFindsBothDevicesWithTypeAndSerialNumber()
         {
             var listed = Search().Select(dev => dev.GetListBoxString()).OrderBy(s => s).ToList();
 
             Assert.Equal(new[] { "198.51.100.10 - TPG 361 - 44010001", "198.51.100.11 - VGC 502 - 44020002" }, listed);
+        }
+
+        [Fact]
+        public void SearchGoesOnPastANetworkWithoutDevices()
+        {
+            // A second network of the PC, listed before the devices' one (stubs/netns.sh gives
+            // veth-pc the higher index), where nothing answers.
+            Ip("link add veth-quiet index 10 type veth peer name veth-quiet-peer");
+            try
+            {
+                Ip("addr add 192.0.2.1/24 dev veth-quiet");
+                Ip("link set veth-quiet-peer up");
+                Ip("link set veth-quiet up");
+
+                Assert.Equal(2, Search().Count);
+            }
+            finally
+            {
+                Ip("link delete veth-quiet");
+            }
         }
 
         [Fact]
@@ -68,6 +99,13 @@ namespace ConfigurationTool.Tests
             Assert.Equal("00-A0-41-10-00-01", _ip.GetMacAddr(Pfeiffer));
             Assert.Equal("00-A0-41-20-00-02", _ip.GetMacAddr(Nortadex));
             Assert.Equal(string.Empty, _ip.GetMacAddr("198.51.100.99"));
+            // A late discovery answer from another host waits in the socket when the query goes
+            // out; it is not the device's reply.
+            using (var other = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
+            {
+                other.Send(Commands.GetDiscoveryCmd, 4, new IPEndPoint(IPAddress.Parse("198.51.100.1"), 7000));
+                Assert.Equal("00-A0-41-20-00-02", _ip.GetMacAddr(Nortadex));
+            }
             foreach (Device dev in devices)
             {
                 using (var picture = DeviceInfoResource.GetBrandDependentResourceStream(dev.Brand, dev.DeviceId))

@@ -184,9 +184,12 @@ namespace ConfigurationTool.SocketCommunication
                         var response = new byte[s.Available];
                         EndPoint endPoint = ep;
                         s.ReceiveFrom(response, ref endPoint);
-                        // Every datagram read here is handled as the reply of the queried address
-                        // in ep. The sender written into endPoint is not passed on.
-                        CheckResponse(response, cmd, ep, _devicesInNetwork[address].BindingEndPoint);
+                        // Only a datagram from the queried address is its reply; one from any
+                        // other sender, such as a late discovery answer, is dropped.
+                        if (((IPEndPoint)endPoint).Address.Equals(address))
+                        {
+                            CheckResponse(response, cmd, ep, _devicesInNetwork[address].BindingEndPoint);
+                        }
                     }
                 }
             }
@@ -265,7 +268,10 @@ namespace ConfigurationTool.SocketCommunication
                         var response = new byte[s.Available];
                         EndPoint endPoint = ep;
                         s.ReceiveFrom(response, ref endPoint);
-                        CheckResponse(response, cmd, ep, addressNew, _devicesInNetwork[address].BindingEndPoint);
+                        if (((IPEndPoint)endPoint).Address.Equals(address))
+                        {
+                            CheckResponse(response, cmd, ep, addressNew, _devicesInNetwork[address].BindingEndPoint);
+                        }
                     }
                 }
             }
@@ -518,10 +524,10 @@ namespace ConfigurationTool.SocketCommunication
             const int port = 7000; // Port for the discovery process is fixed for the gui
 
             KeyValuePair<Socket, int> socket;
-            var discoveryFinished = true;
 
             foreach (var ip in GetLocalNetworkInterface())
             {
+                var discoveryFinished = true;
                 if (_socketOfNetworkInterface == null)
                 {
                     _socketOfNetworkInterface = new Dictionary<IPAddress, KeyValuePair<Socket, int>>();
@@ -555,7 +561,7 @@ namespace ConfigurationTool.SocketCommunication
 
                     // A further broadcast goes out only if the previous round got at least one
                     // reply. A round with no reply within the timeout leaves discoveryFinished
-                    // false, so no further broadcast is sent.
+                    // false, so no further broadcast is sent on this interface.
                     for (var i = 0; i < 3; i++)
                     {
                         if (discoveryFinished)
