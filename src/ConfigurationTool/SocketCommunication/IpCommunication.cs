@@ -625,31 +625,31 @@ namespace ConfigurationTool.SocketCommunication
             {
                 case "GetSerialCmd":
                     {
-                        var reply = ÏnterpreteGetResponse(response);
+                        var reply = InterpretGetResponse(response);
                         SetSerialNr(ep.Address, reply.Data);
                         break;
                     }
                 case "GetMacAddrCmd":
                     {
-                        var reply = ÏnterpreteGetResponseHex(response);
+                        var reply = InterpretGetResponseHex(response);
                         SetMacAddr(ep.Address, reply.Data);
                         break;
                     }
                 case "GetIpCmd":
                     {
-                        var reply = ÏnterpreteGetResponseIpAddr(response);
+                        var reply = InterpretGetResponseIpAddr(response);
                         SetIpAddress(ep.Address, IPAddress.Parse(reply.Data), localNetworkIp);
                         break;
                     }
                 case "GetNetmaskCmd":
                     {
-                        var reply = ÏnterpreteGetResponseIpAddr(response);
+                        var reply = InterpretGetResponseIpAddr(response);
                         SetNetmask(ep.Address, IPAddress.Parse(reply.Data));
                         break;
                     }
                 case "GetGatewayCmd":
                     {
-                        var reply = ÏnterpreteGetResponseIpAddr(response);
+                        var reply = InterpretGetResponseIpAddr(response);
                         SetGateway(ep.Address, IPAddress.Parse(reply.Data));
                         break;
                     }
@@ -657,25 +657,25 @@ namespace ConfigurationTool.SocketCommunication
                     {
                         // The DHCP state is not stored on the device. It is only passed on through
                         // CurrentDhcpOnOffInfoChanged.
-                        var reply = ÏnterpreteGetResponseDhcpOnOff(response);
+                        var reply = InterpretGetResponseDhcpOnOff(response);
                         DhcpOnOff(reply);
                         break;
                     }
                 case "GetBrandCmd":
                     {
-                        var reply = ÏnterpreteGetResponseHex(response);
+                        var reply = InterpretGetResponseHex(response);
                         SetBrand(ep.Address, reply.Data);
                         break;
                     }
                 case "GetChannelsCmd":
                     {
-                        var reply = ÏnterpreteGetResponseHex(response);
+                        var reply = InterpretGetResponseHex(response);
                         SetChannels(ep.Address, reply.Data);
                         break;
                     }
                 case "GetHwTypeCmd":
                     {
-                        var reply = ÏnterpreteGetResponseHex(response);
+                        var reply = InterpretGetResponseHex(response);
                         SetHwType(ep.Address, reply.Data);
                         break;
                     }
@@ -705,21 +705,21 @@ namespace ConfigurationTool.SocketCommunication
             }
         }
 
-        private GetResponse ÏnterpreteGetResponse(byte[] response)
+        private GetResponse InterpretGetResponse(byte[] response)
         {
             var reply = new GetResponse();
             reply.DeserializeAscii(response);
             return reply;
         }
 
-        private GetResponse ÏnterpreteGetResponseHex(byte[] response)
+        private GetResponse InterpretGetResponseHex(byte[] response)
         {
             var reply = new GetResponse();
             reply.DeserializeNumeric(response);
             return reply;
         }
 
-        private GetResponse ÏnterpreteGetResponseIpAddr(byte[] response)
+        private GetResponse InterpretGetResponseIpAddr(byte[] response)
         {
             var reply = new GetResponse();
             reply.DeserializeIp(response);
@@ -729,7 +729,7 @@ namespace ConfigurationTool.SocketCommunication
         /// <summary>
         /// Any value other than "0" or "1" throws ArgumentException.
         /// </summary>
-        private bool ÏnterpreteGetResponseDhcpOnOff(byte[] response)
+        private bool InterpretGetResponseDhcpOnOff(byte[] response)
         {
             var reply = new GetResponse();
             reply.DeserializeDhcpBool(response);
