@@ -37,7 +37,7 @@ namespace ConfigurationTool
         private System.Windows.Forms.Label _labelMappedDevices;
         /// <summary>
         /// Filled only through OnDeviceInfoChanged and replaced entry-by-entry in
-        /// UpdatdeDeviceAddress.
+        /// UpdateDeviceAddress.
         /// </summary>
         private IList<Device> _devicesInNetwork; // list of devices found in network
         /// <summary>
@@ -835,7 +835,7 @@ namespace ConfigurationTool
                 string ip = this._listBoxDevices.SelectedItem.ToString().Trim().Split('-')[0];
                 ip = ip.Trim();                
                 IpCommunication.Instance.SetNetworkSettings(ip, this._ipAddrControl.Text, this._subnetMaskControl.Text, this._defaultGatewayControl.Text);
-                UpdatdeDeviceAddress();
+                UpdateDeviceAddress();
             }
             else
             {
@@ -862,7 +862,7 @@ namespace ConfigurationTool
             }
         }
 
-        private void UpdatdeDeviceAddress()
+        private void UpdateDeviceAddress()
         {
             // Field 2 of the list entry is matched against SerialNr. The address itself cannot be
             // used as the key here, because it is what has just changed.
