@@ -1154,7 +1154,7 @@ namespace ConfigurationTool
             }          
         }
 
-        private void _listBoxDevicesSelectedItemChanged_Click(object sender, EventArgs e)
+        private void _listBoxDevices_SelectedValueChanged(object sender, EventArgs e)
         {
             this.UpdateSelectedDevice();
         }
@@ -1388,7 +1388,7 @@ namespace ConfigurationTool
             this._listBoxDevices.Size = new System.Drawing.Size(408, 56);
             this._listBoxDevices.TabIndex = 1;
             this._listBoxDevices.SelectedIndexChanged += new System.EventHandler(this._listBoxDevices_SelectedIndexChanged);
-            this._listBoxDevices.SelectedValueChanged += new System.EventHandler(this._listBoxDevicesSelectedItemChanged_Click);
+            this._listBoxDevices.SelectedValueChanged += new System.EventHandler(this._listBoxDevices_SelectedValueChanged);
             // 
             // panel1
             // 
