@@ -104,7 +104,7 @@ namespace ConfigurationTool
         {
             this.verboseMode = verboseMode;
             InitializeComponent();
-            SetForm1Style();
+            SetFormStyle();
             GetVirtualComPortToTCPAdapter();
             _mappedDevices = new Dictionary<IPAddress, string>();
             InitializeTitle();
@@ -258,7 +258,7 @@ namespace ConfigurationTool
             this._tabPageNetworkSettings.Enabled = doEnable;
         }
 
-        private void SetForm1Style()
+        private void SetFormStyle()
         {
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedSingle;
             this.MaximizeBox = false;
