@@ -164,7 +164,6 @@ namespace ConfigurationTool
                 var faillog = new List<string>();
 
                 string logExceptions = "";
-                int n = 0;
                 foreach (IPAddress ip in startupConns.Keys)
                 {
                     String port = startupConns[ip];
@@ -203,7 +202,6 @@ namespace ConfigurationTool
                         // closed before the next entry calls Initialize.
                         CommunicationManager.ClosePort();
                     }
-                    n++;
                 }
                 string succStr = "";
                 if (succLog.Count > 0)
