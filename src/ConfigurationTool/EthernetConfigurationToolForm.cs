@@ -753,7 +753,7 @@ namespace ConfigurationTool
 						}
 						else
 						{
-							this._panelDeviceTypeImg.BackgroundImage = (Image)null;
+							this._panelDeviceTypeImg.BackgroundImage = null;
 						}
 					 // The panel no longer shows the previous picture, so it and its stream are
 					 // released.
@@ -765,7 +765,7 @@ namespace ConfigurationTool
 
         private void ResetDeviceInfo()
         {
-            this._panelDeviceTypeImg.BackgroundImage = (Image)null;
+            this._panelDeviceTypeImg.BackgroundImage = null;
             this._labelDeviceContent.Text = "";
             this._labelMacAddressContent.Text = "";
         }
