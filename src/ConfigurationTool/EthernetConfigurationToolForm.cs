@@ -995,7 +995,7 @@ namespace ConfigurationTool
                 startupConn_timer.Dispose();
                 SetSuccessMessage("All connections have been setup successfully. Closing application.");
                 // Declared before assignment so the callback can capture the variable and dispose
-                // its own timer. A period of -1 fires once, 1.5 s later, which leaves the success
+                // its own timer. An infinite period fires once, 1.5 s later, which leaves the success
                 // message visible before Application.Exit.
                 System.Threading.Timer timer = null; // declare here
                 timer = new System.Threading.Timer(
@@ -1005,7 +1005,7 @@ namespace ConfigurationTool
                         timer.Dispose();
                         Application.Exit();
                     },
-                    null, 1500, -1);
+                    null, 1500, Timeout.Infinite);
 
             } else if (this.startupConn_counter < 0)
             {
