@@ -909,9 +909,9 @@ namespace ConfigurationTool
 
         private void ResetIpAddressControls()
         {
-            this._ipAddrControl.Text = new IPAddress(new byte[4]).ToString();
-            this._subnetMaskControl.Text = new IPAddress(new byte[4]).ToString();
-            this._defaultGatewayControl.Text = new IPAddress(new byte[4]).ToString();
+            this._ipAddrControl.Text = IPAddress.Any.ToString();
+            this._subnetMaskControl.Text = IPAddress.Any.ToString();
+            this._defaultGatewayControl.Text = IPAddress.Any.ToString();
         }
 
         private void startIntervalToConnect(Dictionary<IPAddress, string> conns)
