@@ -69,8 +69,8 @@ namespace ConfigurationTool
             get
             {
                 byte[] data_Address = new byte[2];
-                data_Address[0] = (byte)(Int16.Parse(DeviceDataAddress.FwVersion.ToString()) >> 8);
-                data_Address[1] = (byte)(Int16.Parse(DeviceDataAddress.FwVersion.ToString()));
+                data_Address[0] = (byte)(Convert.ToInt16(DeviceDataAddress.FwVersion) >> 8);
+                data_Address[1] = (byte)(Convert.ToInt16(DeviceDataAddress.FwVersion));
                 UInt16 length = 0x06;
 
                 Command cmd = new Command(Get, length, data_Address);

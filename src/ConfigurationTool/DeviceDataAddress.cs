@@ -1,8 +1,7 @@
 namespace ConfigurationTool
 {
     /// <summary>
-    /// The 16-bit register addresses of the device data. They are integer constants, because
-    /// Commands reads them both through Convert.ToInt16 and through Int16.Parse of their text.
+    /// The 16-bit register addresses of the device data.
     /// </summary>
     public static class DeviceDataAddress
     {
